@@ -1,0 +1,6 @@
+namespace Garvifen.BusinessObjects.Enums
+{
+    public enum InitializePriority
+    {
+    }
+}

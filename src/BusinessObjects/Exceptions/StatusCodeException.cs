@@ -1,0 +1,8 @@
+using System;
+
+namespace Garvifen.BusinessObjects.Exceptions
+{
+    public class StatusCodeException: Exception
+    {
+    }
+}

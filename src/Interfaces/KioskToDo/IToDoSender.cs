@@ -1,0 +1,7 @@
+namespace Interfaces.KioskToDo
+{
+    public interface IToDoSender
+    {
+        void ForceSendToDosToServer();
+    }
+}

@@ -1,6 +1,7 @@
 using Garvifen.BusinessObjects.KioskToDo;
 using Interfaces.DB;
 using MySqlConnector;
+using System;
 using System.Collections.Generic;
 using System.Data;
 
@@ -24,18 +25,7 @@ namespace KioskToDo.DB
             Query("UPDATE KioskToDos SET IsSent = 1 WHERE ToDoId = @p0", toDoId).Dispose();
         }
 
-        public List<int> GetActiveKioskToDoIds()
-        {
-            var ids = new List<int>();
-            using (var reader = Query("SELECT ToDoId FROM KioskToDos WHERE IsDone = 0"))
-            {
-                while (reader.Read())
-                {
-                    ids.Add(reader.GetInt32(0));
-                }
-            }
-            return ids;
-        }
+        public List<int> GetActiveKioskToDoIds() => Read("SELECT ToDoId FROM KioskToDos WHERE IsDone = 0", reader => reader.GetInt32(0));
 
         public void UpsertKioskToDo(ToDoItem toDo)
         {
@@ -44,17 +34,20 @@ namespace KioskToDo.DB
                 "ON DUPLICATE KEY UPDATE Text = @p1, IsDone = @p2, IsSent = 1", toDo.ToDoId, toDo.Text, toDo.IsDone).Dispose();
         }
 
-        private List<ToDoItem> ReadToDos(string where)
+        private List<ToDoItem> ReadToDos(string where) => Read("SELECT ToDoId, Text, IsDone FROM KioskToDos " + where + " ORDER BY ToDoId",
+            reader => new ToDoItem { ToDoId = reader.GetInt32(0), Text = reader.GetString(1), IsDone = reader.GetBoolean(2) });
+
+        private List<T> Read<T>(string sql, Func<MySqlDataReader, T> read)
         {
-            var toDos = new List<ToDoItem>();
-            using (var reader = Query("SELECT ToDoId, Text, IsDone FROM KioskToDos " + where + " ORDER BY ToDoId"))
+            var rows = new List<T>();
+            using (var reader = Query(sql))
             {
                 while (reader.Read())
                 {
-                    toDos.Add(new ToDoItem { ToDoId = reader.GetInt32(0), Text = reader.GetString(1), IsDone = reader.GetBoolean(2) });
+                    rows.Add(read(reader));
                 }
             }
-            return toDos;
+            return rows;
         }
 
         private MySqlDataReader Query(string sql, params object[] values)

@@ -1,4 +1,5 @@
 using Garvifen.BusinessObjects.KioskApi.Contracts;
+using Garvifen.BusinessObjects.KioskApi.Contracts.Requests.ToDo;
 using Garvifen.BusinessObjects.KioskToDo;
 using Interfaces.DB;
 using Interfaces.KioskToDo;
@@ -52,6 +53,19 @@ namespace KioskToDo.Tests
             Assert.Equal("Local", _server.ToDos[1].Text);
             Assert.Empty(_db.GetToDosToSend());
             Assert.Equal(new[] { "Local", "Server" }, _db.GetKioskToDos().Select(x => x.Text));
+
+            // A forced send while the background thread is inside its upload waits for it, and
+            // does not upload the same to-do again.
+            StorePending(1, "Local");
+            var slow = new Slow();
+            DependencyManager.Register<IConnectionManager>(slow);
+            var slowSender = new ToDoSender();
+            slowSender.Initialize();
+            slow.Entered.WaitOne(5000);
+            slowSender.ForceSendToDosToServer();
+            slowSender.Uninitialize();
+            DependencyManager.Register<IConnectionManager>(_connectionManager);
+            Assert.Equal(1, slow.Uploads);
         }
 
         [Fact]
@@ -124,6 +138,27 @@ namespace KioskToDo.Tests
             public bool IsConnected => false;
 
             public IToDoService ToDoService => _connectionManager.ToDoService;
+        }
+
+        private class Slow: IConnectionManager, IToDoService
+        {
+            public readonly ManualResetEvent Entered = new ManualResetEvent(false);
+            public int Uploads;
+
+            public bool IsConnected => true;
+
+            public IToDoService ToDoService => this;
+
+            public void SentToDos(UpdateToDosRequest request)
+            {
+                if (Interlocked.Increment(ref Uploads) == 1)
+                {
+                    Entered.Set();
+                    Thread.Sleep(1000);
+                }
+            }
+
+            public List<ToDoItem> GetKioskToDoItems(GetToDoRequest request) => null;
         }
     }
 }

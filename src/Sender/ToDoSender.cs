@@ -26,6 +26,7 @@ namespace KioskToDo.Sender
         private ManualResetEvent senderEvent;
         private ManualResetEvent forceSenderEvent;
         private DateTime _nextConnectDate;
+        private readonly object _sendLock = new object();
 
         public InitializePriority InitPriority => (InitializePriority)999;
 
@@ -50,7 +51,7 @@ namespace KioskToDo.Sender
             {
                 senderEvent = new ManualResetEvent(false);
                 // Starts set, which lets the background loop send. ForceSendToDosToServer clears
-                // it during a forced send, so the loop never runs SendAll alongside that send.
+                // it during a forced send; _sendLock keeps the two sends from overlapping.
                 forceSenderEvent = new ManualResetEvent(true);
                 senderThread = new Thread(ToDoSenderThread) { Name = "ToDoSender" };
                 senderThread.SetApartmentState(ApartmentState.STA);
@@ -103,9 +104,12 @@ namespace KioskToDo.Sender
             {
                 // Polled every 10 seconds. The loop ends within that time once Uninitialize sets
                 // senderEvent. Real traffic is throttled by _nextConnectDate in Execute.
-                if (forceSenderEvent.WaitOne(0))
+                lock (_sendLock)
                 {
-                    SendAll();
+                    if (forceSenderEvent.WaitOne(0))
+                    {
+                        SendAll();
+                    }
                 }
             } while (!senderEvent.WaitOne(_senderEventInterval, false));
         }
@@ -203,11 +207,15 @@ namespace KioskToDo.Sender
         {
             try
             {
-                forceSenderEvent.Reset();
-                // Clears any retry delay, so a forced send goes out at once when connected.
-                _nextConnectDate = DateTime.Now;
-                _log.Info("Force send to dos to server...");
-                SendAll();
+                // Waits for a send that the background loop has already begun.
+                lock (_sendLock)
+                {
+                    forceSenderEvent.Reset();
+                    // Clears any retry delay, so a forced send goes out at once when connected.
+                    _nextConnectDate = DateTime.Now;
+                    _log.Info("Force send to dos to server...");
+                    SendAll();
+                }
             }
             finally
             {
